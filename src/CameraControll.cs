@@ -21,6 +21,8 @@ public class CameraControll : MonoBehaviour {
     public float heightDamping = 2.0f;
     // Rotation damping
     public float rotationDamping = 3.0f;
+    // Seconds spent on each point
+    public float timePerPoint = 5.0f;
 
 
     private int panningDir = 1;
@@ -30,6 +32,7 @@ public class CameraControll : MonoBehaviour {
         carCamera.DeactivateRoadCamera();
     
         SetTarget();
+        InvokeRepeating("SetTarget", timePerPoint, timePerPoint);
     }
 
     void SetTarget()

@@ -950,15 +950,9 @@ namespace IRDS.Camara
 
 			while (initialView){
 
-				// Any key ends the fly-through and, unless the race starts manually or the camera
-				// is free, starts the race.
+				// Any key ends the fly-through.
 				if (Input.anyKey) {
 					initialView = false;
-					//the camera has been skip at the beginning
-					lastDelayTime = Time.time;
-					if (!freeCamera && IRDSLevelLoadVariables.Instance != null && !IRDSLevelLoadVariables.Instance.startRaceManually) {
-						IRDSStatistics.Instance.StartTheRace ();
-					}
 				}
 
 				if (IRDSWPManager.waypoints != null) {
@@ -991,7 +985,13 @@ namespace IRDS.Camara
 				yield return new WaitForFixedUpdate ();
 			}
 
-
+			// The fly-through has ended, by a key or from outside (SetInitialView): unless the race
+			// starts manually or the camera is free, the race starts.
+			//the camera has been skip at the beginning
+			lastDelayTime = Time.time;
+			if (!freeCamera && IRDSLevelLoadVariables.Instance != null && !IRDSLevelLoadVariables.Instance.startRaceManually) {
+				IRDSStatistics.Instance.StartTheRace ();
+			}
 		}
 
 

@@ -114,7 +114,8 @@ public class IRDSManager : IRDSMonobehaviorSingleton<IRDSManager>
         CheckPoints,
         CaptureTheFlag,
 		SpeedTrap,
-		Sprint
+		Sprint,
+		ShowRoom
     }
 
 	public float checkPointStartTime = 50;

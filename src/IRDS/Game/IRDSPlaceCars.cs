@@ -502,7 +502,7 @@ namespace IRDS.Game
                         }
                         if (!IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.spawnCopsAtRandomPos)
                         {
-                            usedGridPosition[randomPos[playerCounts + numberOfLoadedAi]] = true;
+                            usedGridPosition[randomPos[IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.otherPlayers.Length + 1 + specificAIIndex]] = true;
                         }
                         GameObject tempObj;
                         IRDSCarControllerAI tmObjAI;
@@ -908,7 +908,7 @@ namespace IRDS.Game
             int Max = IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMax;
             if ((IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMax - IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin) < (maxCars - usedRandomizedNumbers))
             {
-                Max += (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMax - IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin) - (maxCars - usedRandomizedNumbers);
+                Max += (maxCars - usedRandomizedNumbers) - (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMax - IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin);
             }
             generatedNumbers = GetRandomUniqueNumbers(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin, Max, maxCars, usedNumbers);
             return generatedNumbers;
