@@ -11,6 +11,10 @@ public class IRDSCarControllInput : MonoBehaviour {
 	public bool controllerInputDigital;
 	// When set, the engine is started at Start.
 	public bool startEngine;
+	// Deceleration at full brake and handbrake, in m/s^2; a full brake adds the full throttle
+	// acceleration so that it always wins.
+	const float brakeDecel = 10f;
+	const float handbrakeDecel = 6f;
 	// Km/h.
 	public float topSpeedLimit = 180f;
 	public float inputSteer;
@@ -65,6 +69,36 @@ public class IRDSCarControllInput : MonoBehaviour {
 	void Start() {
 		if (startEngine && Drivetrain)
 			Drivetrain.startEngine = true;
+	}
+
+	/// <summary>
+	/// The wheels on the ground, plainly (no tyre model): the drivetrain's push, the brakes taking
+	/// speed off towards 0 and never past it (a full brake beats full throttle), the steer turning
+	/// the body at a rate that grows with speed, and the velocity following the nose.
+	/// </summary>
+	void FixedUpdate() {
+		if (allTiresOffGround)
+			return;
+		float dt = Time.fixedDeltaTime;
+		float topSpeed = topSpeedLimit / 3.6f;
+		Vector3 velocity = body.velocity;
+		float speed = Vector3.Dot(velocity, transform.forward);
+		float fullThrottle = 0f;
+		if (Drivetrain) {
+			speed += Drivetrain.Push(speed, Mathf.Clamp01(throttleInput), topSpeed, dt);
+			fullThrottle = Drivetrain.GetMaxTorque() * IRDSDrivetrain.accelPerTorque;
+		}
+		float decel = (Mathf.Clamp01(brakeInput) * (brakeDecel + fullThrottle) + Mathf.Clamp01(handbrakeInput) * handbrakeDecel) * dt;
+		speed = speed > 0f ? Mathf.Max(speed - decel, 0f) : Mathf.Min(speed + decel, 0f);
+		speed = Mathf.Clamp(speed, -topSpeed, topSpeed);
+
+		// Yaw in degrees per second, reversed when rolling backwards.
+		float yawRate = Mathf.Clamp(inputSteer, -1f, 1f) * Mathf.Clamp(speed * 4f, -60f, 60f);
+		transform.rotation = Quaternion.Euler(0f, yawRate * dt, 0f) * transform.rotation;
+
+		Vector3 newVelocity = transform.forward * speed;
+		newVelocity.y = velocity.y;
+		body.velocity = newVelocity;
 	}
 
 	public bool GetCarPilot() { return carPilot; }
