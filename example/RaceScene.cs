@@ -92,9 +92,10 @@ public class RaceScene
 		cameraObject.transform.position = new Vector3(-30f, 20f, StartLine - 40f);
 		cameraObject.AddComponent<Camera>();
 		scene.carCamera = cameraObject.AddComponent<IRDSCarCamera>();
-		// The initial fly-through ends by itself once the camera reaches the start line.
+		// The initial fly-through along the waypoints ends by itself once the camera nears the end of
+		// its lap.
 		GameObject startLine = new GameObject("StartRaceAutomatically");
-		startLine.transform.position = waypoints[0].position;
+		startLine.transform.position = waypoints[WaypointCount - 6].position;
 		StartRaceAutomatically startAutomatically = startLine.AddComponent<StartRaceAutomatically>();
 		startAutomatically.carCamera = scene.carCamera;
 		startAutomatically.minDistanceToStartRace = 30f;
