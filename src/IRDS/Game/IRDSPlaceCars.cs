@@ -1604,7 +1604,7 @@ namespace IRDS.Game
             else
             { carControllerAI.respawn = false; }
             MeshRenderer[] meshRenderers = carControllerAI.GetComponentsInChildren<MeshRenderer>();
-            if (specificDriverSetting != null)
+            if (specificDriverSetting != null && specificDriverSetting.Length > 0)
             {
                 loadAI(ref carControllerAI, driverName, specificDriverSetting);
             }
@@ -1717,7 +1717,7 @@ namespace IRDS.Game
             else
             { AI.respawn = false; }
             MeshRenderer[] meshRenderers = AI.GetComponentsInChildren<MeshRenderer>();
-            if (specificDriverSetting != null)
+            if (specificDriverSetting != null && specificDriverSetting.Length > 0)
             {
                 loadAI(ref AI, driverName, specificDriverSetting);
             }
