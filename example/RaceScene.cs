@@ -85,6 +85,8 @@ public class RaceScene
 		scene.waypointsManager = root.AddComponent<IRDSWPManager>();
 		scene.waypointsManager.waypointsSerialized = waypoints;
 		scene.statistics = root.AddComponent<IRDSStatistics>();
+		scene.statistics.StartRace = new AudioClip { name = "StartRace" };
+		scene.statistics.StartRace2 = new AudioClip { name = "StartRace2" };
 		scene.placeCars = root.AddComponent<IRDSPlaceCars>();
 		scene.placeCars.gridPositionsCars = scene.grid;
 		GameObject cameraObject = new GameObject("Main Camera");
