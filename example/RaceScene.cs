@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using IRDS.AI;
 using IRDS.Game;
 using IRDS.Camara;
@@ -65,6 +66,7 @@ public class RaceScene
 		GameObject game = Inactive("GameManager");
 		scene.gameManager = game.AddComponent<GameManager>();
 		scene.gameManager.RaceMode = mode;
+		game.AddComponent<SV>();
 		game.SetActive(true);
 
 		List<Transform> waypoints = BuildTrack();
@@ -76,6 +78,8 @@ public class RaceScene
 		GUIManager hud = scene.guiManager.AddComponent<GUIManager>();
 		hud.panels.gui = Panel("gui", scene.guiManager, false);
 		hud.panels.finish = Panel("finish", scene.guiManager, false);
+		hud.panels.finish.AddComponent<Image>();
+		hud.panels.finish.AddComponent<ImageAlpha>();
 		hud.panels.countdown = Panel("countdown", scene.guiManager, true);
 		scene.guiManager.AddComponent<ObstaclesManager>();
 		scene.guiManager.SetActive(true);
@@ -264,6 +268,7 @@ public class RaceScene
 		car.AddComponent<GiveBackCarControl>();
 		car.AddComponent<FinishRaceEventTest>();
 		car.AddComponent<IRDSDriftAssistant>();
+		car.AddComponent<CarProps>();
 		// The wing sits on the body's centre: the plain physics has no suspension to take a pitch.
 		IRDSWing wing = Child("Wing", car, Vector3.zero).AddComponent<IRDSWing>();
 		wing.liftCoefficient = -0.3f;
