@@ -129,15 +129,22 @@ public class GameRulesTests
 		}
 	}
 
-	[Fact]
-	public void Rules_DriftHelper_RespawnAfterOneSecondBelowSpeedOneAndAFasterCheckResetsTheCount()
+	// A one-lap race whose player works the pedals himself, run to the start.
+	static IRDSCarControllerAI StartedPlayerWithoutPedalAids()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		IRDSCarControllerAI player = GameJobsTests.PlayerOf(scene);
-		IRDSCarControllInput input = player.GetCarInputs();
 		player.autoThrottle = false;
 		player.autoBrake = false;
 		Run.Until(() => IRDSStatistics.GetCanRace(), 10f);
+		return player;
+	}
+
+	[Fact]
+	public void Rules_DriftHelper_RespawnAfterOneSecondBelowSpeedOneAndAFasterCheckResetsTheCount()
+	{
+		IRDSCarControllerAI player = StartedPlayerWithoutPedalAids();
+		IRDSCarControllInput input = player.GetCarInputs();
 		Run.Seconds(1f);
 		input.setBrakeInput(1f);
 		Run.Until(() => input.GetCarSpeed() < 1f, 2f);
@@ -154,12 +161,8 @@ public class GameRulesTests
 	[Fact]
 	public void Rules_AutoThrottle_InReverseWithoutPedalsStoppedCarGetsGearTwoMovingCarTheHandbrake()
 	{
-		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
-		IRDSCarControllerAI player = GameJobsTests.PlayerOf(scene);
+		IRDSCarControllerAI player = StartedPlayerWithoutPedalAids();
 		IRDSCarControllInput input = player.GetCarInputs();
-		player.autoThrottle = false;
-		player.autoBrake = false;
-		Run.Until(() => IRDSStatistics.GetCanRace(), 10f);
 		Run.Seconds(0.3f);
 		System.Action reverseWithoutPedals = () =>
 		{
