@@ -286,6 +286,8 @@ public class RaceScene
 		IRDSCameraPosition front = Child("ExteriorViewF", car, new Vector3(0f, 1.5f, 3f)).AddComponent<IRDSCameraPosition>();
 		front.height = 1.5f;
 		front.distance = 3f;
+		// IRDSDriftHelper makes this anchor a side view; the camera follows its offset at this rate.
+		front.sidesDamping = 3f;
 		MeshRenderer paint = Child("Body", car, new Vector3(0f, 0.6f, 0f)).AddComponent<MeshRenderer>();
 		paint.sharedMaterials = new Material[] { new Material(CarShader) };
 		return car;

@@ -275,6 +275,11 @@ public class RaceJobsTests
 		Assert.True(Vector3.Distance(camera.transform.position, player.transform.position) < 10f);
 
 		Assert.Equal("ExteriorViewF", camera.changeView().name);
+		// The front anchor is a side view: it keeps beside the car while the car drives away.
+		Run.Until(IRDSStatistics.GetCanRace, 6);
+		Run.Seconds(3);
+		Assert.True(player.GetCarInputs().GetCarSpeed() > 30f);
+		Assert.True(Vector3.Distance(camera.GetTarget().InverseTransformPoint(camera.transform.position), camera.GetTarget().GetComponent<IRDSCameraPosition>().distanceSides) < 6f);
 		Assert.Equal("ExteriorViewB", camera.changeView("ExteriorViewB").name);
 		camera.changeTarget();
 		IRDSCarControllerAI other = IRDSStatistics.GetCurrentCar();
