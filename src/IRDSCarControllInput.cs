@@ -15,6 +15,8 @@ public class IRDSCarControllInput : MonoBehaviour {
 	// acceleration so that it always wins.
 	const float brakeDecel = 10f;
 	const float handbrakeDecel = 6f;
+	// Per second: the share of the body's yaw rate that the tyres' grip takes off.
+	public const float yawGrip = 10f;
 	// Km/h.
 	public float topSpeedLimit = 180f;
 	public float inputSteer;
@@ -74,11 +76,13 @@ public class IRDSCarControllInput : MonoBehaviour {
 	/// <summary>
 	/// The wheels on the ground, plainly (no tyre model): the drivetrain's push, the brakes taking
 	/// speed off towards 0 and never past it (a full brake beats full throttle), the steer turning
-	/// the body at a rate that grows with speed, and the velocity following the nose.
+	/// the body at a rate that grows with speed, the grip taking off the body's own yaw rate (which
+	/// the steer does not ask for: it turns the body itself), and the velocity following the nose.
 	/// </summary>
 	void FixedUpdate() {
 		if (allTiresOffGround)
 			return;
+		body.AddTorque(Vector3.up * -body.angularVelocity.y * yawGrip, ForceMode.Acceleration);
 		float dt = Time.fixedDeltaTime;
 		float topSpeed = topSpeedLimit / 3.6f;
 		Vector3 velocity = body.velocity;

@@ -175,14 +175,15 @@ public class GameJobsTests
 		IRDSCarControllInput input = player.GetCarInputs();
 		Rigidbody body = input.body;
 		EngineHost.Step(Run.Frame);
-		// One fixed step at 20 m/s with this yaw rate and steer; the body's own drag is 1/(1+0.05 dt).
+		// One fixed step at 20 m/s with this yaw rate and steer; the body's own drag is 1/(1+0.05 dt)
+		// and the tyres' grip takes off yawGrip * dt of the yaw rate, both put back here.
 		System.Func<float, float, float> yawAfter = (yaw, steer) =>
 		{
 			body.velocity = player.transform.forward * 20f;
 			body.angularVelocity = new Vector3(0f, yaw, 0f);
 			input.setSteerInput(steer);
 			EngineHost.Step(Run.Frame);
-			return body.angularVelocity.y * (1f + body.angularDrag * Time.fixedDeltaTime);
+			return body.angularVelocity.y * (1f + body.angularDrag * Time.fixedDeltaTime) + yaw * IRDSCarControllInput.yawGrip * Time.fixedDeltaTime;
 		};
 		Assert.Equal(2f - 2f * 0.02f, yawAfter(2f, 0f), 4);
 		Assert.Equal(0.2f, yawAfter(0.2f, 0f), 4);

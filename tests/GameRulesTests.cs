@@ -197,7 +197,9 @@ public class GameRulesTests
 		IRDSCarControllerAI player = GameJobsTests.PlayerOf(scene);
 		Run.Until(() => IRDSStatistics.GetCanRace(), 10f);
 		Assert.True(panels.gui.activeSelf);
-		foreach (GameObject coin in coins) coin.SetActive(false);
+		// The player's car picks a coin by driving through it.
+		Run.Until(() => coins.Exists(coin => !coin.activeSelf), 30f);
+		Assert.True(Vector3.Distance(coins.Find(coin => !coin.activeSelf).transform.position, player.transform.position) < 2f);
 
 		// The player's last lap: LapCompleted shows the coins again, then RaceEnd hides them all
 		// and shows the finish panel.
