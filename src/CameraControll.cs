@@ -62,8 +62,8 @@ public class CameraControll : MonoBehaviour {
 
     void Update()
     {
-        // Orbits only while the car camera is forced free; otherwise the target is dropped.
-        if(!carCamera.forceFreeCamera)
+        // Orbits only while the car camera is forced free and a point is set; otherwise the target is dropped.
+        if(!carCamera.forceFreeCamera || !target)
         {
             target = null;
             return;

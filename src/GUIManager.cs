@@ -168,10 +168,10 @@ public class ImageAlpha : MonoBehaviour {
     }
     IEnumerator ToAlpha()
     {
-        // Alpha is not reset when the object is enabled again, so a finished fade stays opaque.
-        while (_image.color.a < 1)
+        // Alpha is not reset when the object is enabled again, so a finished fade stays at `to`.
+        while (_image.color.a < to)
         {
-            _color.a += Time.deltaTime * time;
+            _color.a = Mathf.Min(_color.a + Time.deltaTime * time, to);
             _image.color = _color;
             yield return null;
         }

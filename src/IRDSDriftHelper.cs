@@ -260,7 +260,7 @@ public class IRDSDriftHelper : MonoBehaviour
 			}
 		}
 			
-		if (carInput.GetCarPilot())
+		if (carInput.GetCarPilot() && !ai.GetEndRace())
 			CarController();
 
 

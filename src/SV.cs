@@ -42,8 +42,7 @@ public class SV: MonoBehaviour {
 		ownedCars.Sort();
 	}
 	void GetCurrentCar() {
-		currentCar = PlayerPrefs.GetInt("CurrentCar");
-		currentCar =  1;
+		currentCar = PlayerPrefs.GetInt("CurrentCar", 1);
 	}
 	public static void SetCurrentCar(int car) {
 		currentCar = car;

@@ -257,6 +257,8 @@ public class GameJobsTests
 
 		SV.SetCurrentCar(3);
 		Assert.Equal(3, PlayerPrefs.GetInt("CurrentCar"));
+		new GameObject("SV at the next start").AddComponent<SV>();
+		Assert.Equal(3, SV.currentCar);
 		SV.car = car;
 		SV.GetCarProps();
 		Assert.Equal(1, SV.speedFactor);
@@ -287,6 +289,15 @@ public class GameJobsTests
 		Assert.Equal(0.6f, image.color.a, 1);
 		Run.Seconds(1f);
 		Assert.True(image.color.a >= 1f && image.color.a < 1.03f, "alpha " + image.color.a);
+
+		// A fade to half stops there.
+		GameObject half = new GameObject("Half");
+		half.SetActive(false);
+		Image halfImage = half.AddComponent<Image>();
+		half.AddComponent<ImageAlpha>().to = 0.5f;
+		half.SetActive(true);
+		Run.Seconds(1f);
+		Assert.Equal(0.5f, halfImage.color.a, 3);
 	}
 
 	[Fact]

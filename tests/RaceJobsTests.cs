@@ -131,6 +131,10 @@ public class RaceJobsTests
 		Assert.All(before, c => Assert.Contains(slots.Skip(1).Take(4), s => Vector3.Distance(s.position, c.transform.position) < 0.5f));
 		Assert.All(before, c => Assert.Equal(0f, c.GetTotalTime()));
 		Run.Until(IRDSStatistics.GetCanRace, 10);
+		// The camera follows the player's car again, with its views.
+		IRDSCarControllerAI player = before.Single(c => c.IsPlayer);
+		Assert.Same(player, IRDSStatistics.GetCurrentCar());
+		Assert.Same(player.transform, scene.carCamera.GetTarget().root);
 
 		// R: new cars on the grid, the initial view again until a key skips it.
 		Run.Press(KeyCode.R);

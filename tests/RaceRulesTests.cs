@@ -216,7 +216,7 @@ public class RaceRulesTests
 	}
 
 	[Fact]
-	public void GridSlots_AnAddedCarDoesNotLandOnTheLastAICar()
+	public void GridSlots_AnAddedCarDoesNotLandOnAnotherCarAndNoneIsAddedToAFullGrid()
 	{
 		// Issue 5 item 3: one player and 3 AI cars on 6 slots.
 		RaceScene scene = RaceJobsTests.Scene(2, 3, 6);
@@ -226,6 +226,43 @@ public class RaceRulesTests
 		IRDSCarControllerAI added = scene.placeCars.AddNewAICar(scene.car, new Color(0, 1, 0), "Late", scene.settings.driverSettings);
 		Assert.DoesNotContain(added.myGridPosition, placed.Select(c => c.myGridPosition));
 		Assert.All(placed, c => Assert.True(Vector3.Distance(c.transform.position, added.transform.position) > 3f));
+
+		// A grid filled at the start takes no more cars.
+		scene = RaceJobsTests.Scene(2, 5, 6);
+		Assert.Null(scene.placeCars.AddNewAICar(scene.car, new Color(0, 1, 0), "NoRoom", scene.settings.driverSettings));
+		Assert.Equal(6, Cars(scene).Length);
+	}
+
+	[Fact]
+	public void GridSlots_SetSlotsOfDriversAreNotDrawnForTheOtherAICars()
+	{
+		RaceScene scene = RaceJobsTests.Scene(2, 3);
+		scene.settings.randomGrid = false;
+		scene.settings.randomGridAI = false;
+		scene.settings.carsDrivers = new List<AICarsDrivers> { new AICarsDrivers { gridPosNumber = 1 } };
+		for (int i = 0; i < 4; i++)
+		{
+			scene.placeCars.RestartRaceAutoPositionCarsOnGrid();
+			Assert.Equal(4, Cars(scene).Select(c => c.myGridPosition).Distinct().Count());
+		}
+	}
+
+	[Fact]
+	public void CaptureTheFlag_WithPreloadedCarsEveryCarIsACopTheAICarsFromTheCarsPaths()
+	{
+		RaceScene scene = RaceJobsTests.Scene(2, 3);
+		scene.settings.raceModes = IRDSManager.RaceModes.CaptureTheFlag;
+		scene.settings.activateCopMode = true;
+		scene.settings.flag = new GameObject("Flag");
+		scene.settings.preloadCarsEnabled = true;
+		IRDSLevelLoadVariables.IRDSCarsPaths paths = new IRDSLevelLoadVariables.IRDSCarsPaths();
+		paths.preloadedCarsPath.Add("Cars/Car");
+		scene.settings.preloadedCarsPath.Add(paths);
+		scene.placeCars.RestartRaceAutoPositionCarsOnGrid();
+
+		IRDSCarControllerAI[] cars = Cars(scene);
+		Assert.Equal(4, cars.Length);
+		Assert.All(cars, c => Assert.True(c.copMode));
 	}
 
 	[Fact]
@@ -322,6 +359,30 @@ public class RaceRulesTests
 	}
 
 	[Fact]
+	public void CarCamera_ACarWithoutTheViewSlotOnTheRoadCameraAndChangeViewOnACarWithoutViews()
+	{
+		RaceScene scene = RaceJobsTests.Scene(2, 3);
+		IRDSCarCamera camera = scene.carCamera;
+		// The player's car has no views: changeView keeps the target during the fly-through.
+		IRDSCarControllerAI player = Cars(scene).Single(c => c.IsPlayer);
+		foreach (IRDSCameraPosition view in player.GetComponentsInChildren<IRDSCameraPosition>()) Object.DestroyImmediate(view.gameObject);
+		EngineHost.Step(Run.Frame);
+		Assert.Equal("DummyCamTarget", camera.changeView().name);
+
+		// A car added with the chase view only, taken on the road camera from the front view.
+		scene = RaceJobsTests.Scene(2, 3);
+		camera = scene.carCamera;
+		Run.Until(() => IRDSStatistics.GetCurrentCar() != null, 15);
+		Assert.Equal("ExteriorViewF", camera.changeView("ExteriorViewF").name);
+		Object.DestroyImmediate(scene.car.transform.Find("ExteriorViewF").gameObject);
+		IRDSCarControllerAI chaseOnly = scene.placeCars.AddNewAICar(scene.car, new Color(0, 1, 0), "ChaseOnly");
+		camera.ActivateRoadCamera();
+		camera.changeTarget(chaseOnly.GetCarInputs().GetInstanceID());
+		Assert.Same(chaseOnly, IRDSStatistics.GetCurrentCar());
+		Assert.Same(chaseOnly.transform, camera.GetTarget());
+	}
+
+	[Fact]
 	public void TotalTimeString_MinutesSecondsHundredthsAndHoursAboveAnHour()
 	{
 		RaceScene scene = RaceJobsTests.Scene(2, 1);
@@ -335,6 +396,6 @@ public class RaceRulesTests
 		car.SetStartTime(Time.time - 95.505f);
 		Assert.Equal("01:35:50", scene.statistics.GetCurrentCarTotalTimeString());
 		car.SetStartTime(Time.time - 3725.375f);
-		Assert.Equal("00:01:02:05:37", scene.statistics.GetCurrentCarTotalTimeString());
+		Assert.Equal("01:02:05:37", scene.statistics.GetCurrentCarTotalTimeString());
 	}
 }

@@ -79,7 +79,8 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		internal static readonly Dictionary<string, object> prefs = new Dictionary<string, object>();
-		public static int GetInt(string key) { object v; return prefs.TryGetValue(key, out v) && v is int ? (int)v : 0; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { object v; return prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
 		public static string GetString(string key) { object v; return prefs.TryGetValue(key, out v) && v is string ? (string)v : ""; }
 		public static void SetInt(string key, int value) { prefs[key] = value; }
 		public static void SetString(string key, string value) { prefs[key] = value; }

@@ -226,6 +226,7 @@ namespace IRDS.Camara
 		    justOnce = false;
 			targetIndex = 0;
 			previousRoadpoint = 0;
+			target = null;
 			// Calling Start again rescans the scene after a restart; the caches are cleared first
 			// so the scan rebuilds them.
 			Start();
@@ -366,11 +367,10 @@ namespace IRDS.Camara
 		{
 
 			if (IRDSStatistics.CurrentCar != null && activateDampingSpeed) {
-				// Speed damping uses the squared speed, offset by dampingMinSpeed and divided by
+				// Speed damping uses the speed, offset by dampingMinSpeed and divided by
 				// dampingMaxSpeed, and Lerp clamps the result to the min..max multiplier. With the
-				// defaults, a squared speed of 15 gives (15-5)/20 = 0.5, so the multiplier is
-				// 0.55.
-				currentDampingSpeedMultiplier = Mathf.Lerp (dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.CurrentCar.GetCarInputs().body.velocity.sqrMagnitude - dampingMinSpeed) / dampingMaxSpeed);
+				// defaults, a speed of 15 m/s gives (15-5)/20 = 0.5, so the multiplier is 0.55.
+				currentDampingSpeedMultiplier = Mathf.Lerp (dampingSpeedMultiplierMin, dampingSpeedMultiplierMax, (IRDSStatistics.CurrentCar.GetCarInputs().body.velocity.magnitude - dampingMinSpeed) / dampingMaxSpeed);
 			} else {
 				currentDampingSpeedMultiplier = 1f;
 			}
@@ -959,11 +959,9 @@ namespace IRDS.Camara
 				RelativeWaypointPosition = IRDSWPManager.waypoints[currentWaypoint].InverseTransformPoint (target.position);
 
 
-				// The dummy steers only while within 15 m of the current waypoint. Closer
-				// distances raise the Slerp rate via 100/distance, and the upward term
-				// initialViewSpeed/5 adds lift. Each step advances to the next waypoint, wrapping
-				// at the end.
-				if (RelativeWaypointPosition.magnitude <= 15) {
+				// The dummy steers toward the current waypoint every step. Closer distances raise
+				// the Slerp rate via 100/distance, and the upward term initialViewSpeed/5 adds
+				// lift. Within 15 m of the waypoint it advances to the next one, wrapping at the end.
 					velocity = Vector3.Slerp (prevVelocityTarget, target.InverseTransformPoint (IRDSWPManager.waypoints[currentWaypoint].position),  (100/RelativeWaypointPosition.magnitude ) * Time.deltaTime) * initialViewSpeed;
 					targetRigidbody.velocity = target.TransformDirection (new Vector3 (velocity.x, (velocity.y + (initialViewSpeed / 5)), velocity.z));
 					if (useTargetUpVector) {
@@ -971,6 +969,7 @@ namespace IRDS.Camara
 					} else {
 						target.LookAt (IRDSWPManager.waypoints[currentWaypoint].position);
 					}
+				if (RelativeWaypointPosition.magnitude <= 15) {
 						currentWaypoint = IncreaseIndex(currentWaypoint ,IRDSWPManager.waypoints.Count);
 
 
@@ -1002,7 +1001,8 @@ namespace IRDS.Camara
 			AudioAtenuation ();
 			if (potentialTarget.Count > 0) {
 
-			if (roadCamera) {
+			// In road mode the view is kept, unless the car has no camera at this slot.
+			if (roadCamera && cameraViewsTransform [targetIndex, viewIndex]) {
 				return target;
 			}
 
@@ -1011,10 +1011,14 @@ namespace IRDS.Camara
 
 
 			// Slots past a car's own view count stay null in the shared array, so they are
-			// skipped. This loops forever if the car has no views at all.
+			// skipped. A car without views at all keeps the target after one round.
+			int checkedViews = 0;
 			while (!cameraViewsTransform [targetIndex, viewIndex]) {
 				
 				viewIndex = IncreaseIndex(viewIndex, cameraViewsTransform.GetLength (1));
+				if (++checkedViews >= cameraViewsTransform.GetLength (1)) {
+					return target;
+				}
 
 			}
 			//if it's an exterior cam the target is the car

@@ -300,8 +300,9 @@ public class IRDSLevelLoadVariables : IRDSMonobehaviorSingleton<IRDSLevelLoadVar
         }
 
         // Persisting only when destroy is false keeps the chosen race options available to the
-        // race scene that loads next.
-        SetDontDestroyOnLoad(destroy);
+        // race scene that loads next. A later instance is not kept: it goes with its scene.
+        if (_instance == this)
+            SetDontDestroyOnLoad(destroy);
 	}
 
 	void SetDontDestroyOnLoad(bool destroyOBJ){

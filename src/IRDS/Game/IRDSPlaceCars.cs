@@ -101,8 +101,8 @@ namespace IRDS.Game
                 // Max patrol speed removes any patrol speed limit for the cops in this mode.
                 IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.copPatrolSpeed = float.MaxValue;
                 IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.dontAddCops = false;
-                // This only rebinds the parameter, so the copCarsList property is left unchanged.
-                copCarsList = aiCarsList;
+                // The cops come from the AI cars' paths.
+                this.copCarsList = aiCarsList;
 
                 IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.spawnCopsAtRandomPos = false;
                 IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.numberOfCops = IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.numberOfAiCars;
@@ -270,6 +270,7 @@ namespace IRDS.Game
             playerCounts = 0;
             lastGridPosition = 0;
             maxCars = 100;
+            randomPos.Clear();
         }
         void InitializeAllFromLevelloadObjectSettings()
         {
@@ -361,15 +362,15 @@ namespace IRDS.Game
         }
 
         /// <summary>
-        /// Runs from Awake and from RestartRaceAutoPositionCarsOnGrid. Settings are read first,
-        /// because SetMaxCars and the cop-mode overrides must be final before randomPos and the
-        /// spawn loop use them.
+        /// Runs from Awake and from RestartRaceAutoPositionCarsOnGrid. Once the needed instances
+        /// are there, settings are read first, because SetMaxCars and the cop-mode overrides must
+        /// be final before randomPos and the spawn loop use them.
         /// </summary>
         void PlaceCarsAutomatically()
         {
+            if (!ValidateNeededInstances()) { return; }
             InitializeAllFromLevelloadObjectSettings();
 
-            if (!ValidateNeededInstances()) { return; }
             if (!ValidateDriversNamesLength()) { return; }
             if (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.instantiateCarsManually) { return; }
 
@@ -1058,6 +1059,8 @@ namespace IRDS.Game
                         if (iterations < IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers.Count)
                         {
                             randomPos1.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber);
+                            if (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber < totalGridPos)
+                                desiredRandomFlag[IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber] = true;
                         }
                         iterations++;
                         i++;
@@ -1195,9 +1198,9 @@ namespace IRDS.Game
                 IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.levelOfAICarsMax = driverSettings.Length - 1;
             }
 
-            // Integer Random.Range excludes its upper bound, so the max level is drawn only when
-            // min equals max. Per-field float ranges below include both ends.
-            int driverRandomSkill = Random.Range(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.levelOfAICarsMin, IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.levelOfAICarsMax);
+            // Integer Random.Range excludes its upper bound, hence the + 1: both levels can be
+            // drawn. Per-field float ranges below include both ends.
+            int driverRandomSkill = Random.Range(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.levelOfAICarsMin, IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.levelOfAICarsMax + 1);
             AIDriver.AggressivenessOnBrake = Random.Range(driverSettings[driverRandomSkill].AggressivenessOnBrakeMin, driverSettings[driverRandomSkill].AggressivenessOnBrakeMax);
             AIDriver.speedSteeringFactor = Random.Range(driverSettings[driverRandomSkill].speedSteeringFactorMin, driverSettings[driverRandomSkill].speedSteeringFactorMax);
             AIDriver.LOOKAHEAD_FACTOR = Random.Range(driverSettings[driverRandomSkill].LOOKAHEAD_FACTORMin, driverSettings[driverRandomSkill].LOOKAHEAD_FACTORMax);
@@ -1810,9 +1813,10 @@ namespace IRDS.Game
         }
 
         /// <summary>
-        /// Takes the first free grid flag and spawns at that slot + 1, skipping the grid parent.
-        /// When pits are active, it fails once pitNumber passes finalPitNumber_. If the prefab has
-        /// no IRDSCarControllerAI, the instance is destroyed and null is returned.
+        /// Takes the first free grid flag and spawns at that slot + 1, skipping the grid parent;
+        /// with no free flag it fails. When pits are active, it fails once pitNumber passes
+        /// finalPitNumber_. If the prefab has no IRDSCarControllerAI, the instance is destroyed and
+        /// null is returned. A failed add gives its flag back.
         /// </summary>
         public IRDSCarControllerAI AddNewCar(Object car, bool isAI)
         {
@@ -1820,6 +1824,7 @@ namespace IRDS.Game
             // The roster is snapshotted before the new car is added, so the loop below updates
             // only cars that already existed.
             IRDSCarControllerAI[] AIs = transform.root.GetComponent<IRDSManager>().OpponentsVar.ToArray();
+            lastGridPosition = usedGridPosition.Length;
             for (int i = 0; i < usedGridPosition.Length; i++)
             {
                 if (!usedGridPosition[i])
@@ -1875,28 +1880,28 @@ namespace IRDS.Game
                     else
                     {
                         Destroy(tempObj);
+                        usedGridPosition[lastGridPosition] = false;
                         return null;
                     }
                 }
+                usedGridPosition[lastGridPosition] = false;
             }
             return null;
         }
 
 		/// <summary>
 		/// The car is removed from the manager and from every other car's opponent list. Grid, pit
-		/// and slot counters are released only if some other car had it as an opponent.
+		/// and slot counters are released only if the manager or some other car had it.
 		/// </summary>
 		public bool RemoveCar(IRDSCarControllerAI car)
 		{
-            IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.Remove(car);
+            bool isOpponent = IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.Remove(car);
             IRDSCarControllerAI[] AIs = IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.ToArray();
-            bool isOpponent = false;
             foreach (var a in AIs)
 			{
 				if (car.GetInstanceID() != a.GetInstanceID())
 				{
-                    // Only the result for the last car checked is kept in isOpponent.
-                    isOpponent = a.OpponentsVar.Remove(car);
+                    isOpponent |= a.OpponentsVar.Remove(car);
                     a.UpdateOppQuantity();
                 }
             }
@@ -1925,14 +1930,13 @@ namespace IRDS.Game
         /// </summary>
         public bool RemoveCar(IRDSCarControllerAI car, bool destroy)
         {
-            IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.Remove(car);
+            bool isOpponent = IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.Remove(car);
             IRDSCarControllerAI[] AIs = IRDSMonobehaviorSingleton<IRDSManager>.Instance.OpponentsVar.ToArray();
-            bool isOpponent = false;
             foreach (var a in AIs)
             {
                 if (car.GetInstanceID() != a.GetInstanceID())
                 {
-                    isOpponent = a.OpponentsVar.Remove(car);
+                    isOpponent |= a.OpponentsVar.Remove(car);
                     a.UpdateOppQuantity();
                 }
             }

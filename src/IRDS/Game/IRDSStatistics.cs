@@ -460,12 +460,12 @@ namespace IRDS.Game
             min = Mathf.FloorToInt((current - hour * 3600) / 60f);
             sec = Mathf.FloorToInt(current - (hour * 3600) - min * 60);
             fraction = Mathf.FloorToInt((current - (hour * 3600) - min * 60 - sec) * 100);
-            if (day == 0)
-                timeCounter = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", hour, min, sec, fraction);
             // Without hours, the result is minutes, seconds and hundredths, e.g. 95.5 s becomes
             // "01:35:50".
             if (hour == 0)
                 timeCounter = string.Format("{0:00}:{1:00}:{2:00}", min, sec, fraction);
+            else if (day == 0)
+                timeCounter = string.Format("{0:00}:{1:00}:{2:00}:{3:00}", hour, min, sec, fraction);
             else
                 timeCounter = string.Format("{0:00}:{1:00}:{2:00}:{3:00}:{4:00}", day, hour, min, sec, fraction);
         }
