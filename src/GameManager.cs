@@ -10,11 +10,11 @@ public enum ControlTypes { Buttons, Accelerometer, Wheel }
 
 /// <summary>
 /// Game-wide settings of the current race: mode, selected car, controls and the garage upgrades of
-/// each car. AA is the instance, set in Awake.
+/// each car. Instance is set in Awake.
 /// </summary>
 public class GameManager : MonoBehaviour {
 
-	public static GameManager AA;
+	public static GameManager Instance;
 
 	public RaceModes RaceMode;
 	public int SelectedCarId;
@@ -44,6 +44,6 @@ public class GameManager : MonoBehaviour {
 	}
 
 	void Awake() {
-		AA = this;
+		Instance = this;
 	}
 }

@@ -123,7 +123,7 @@ public class IRDSDriftHelper : MonoBehaviour
 		if (nitroEffect)
 			nitroEffect.SetActive(false);
 
-		if (GameManager.AA.RaceMode == RaceModes.Coins) {
+		if (GameManager.Instance.RaceMode == RaceModes.Coins) {
 
 			Transform carBodyTransform = transform.Find("CoG");
 
@@ -173,10 +173,10 @@ public class IRDSDriftHelper : MonoBehaviour
 	private void SetOpponentExtra()
 	{
 		// 1vs1 mode.
-		if (GameManager.AA.RaceMode == RaceModes.OneVsOne) {
+		if (GameManager.Instance.RaceMode == RaceModes.OneVsOne) {
 			carInput.topSpeedLimit *= 1.2f;
 			carInput.Drivetrain.SetMaxTorque(carInput.Drivetrain.GetMaxTorque() * 1.1f);
-		} else if (GameManager.AA.SelectedCarId == 0 && GameManager.AA.RaceMode == RaceModes.Race && Application.loadedLevelName == "Brazil_Track1") {
+		} else if (GameManager.Instance.SelectedCarId == 0 && GameManager.Instance.RaceMode == RaceModes.Race && Application.loadedLevelName == "Brazil_Track1") {
 			carInput.topSpeedLimit *= 0.9f;
 			carInput.Drivetrain.SetMaxTorque(carInput.Drivetrain.GetMaxTorque() * 0.9f);
 		}
@@ -188,14 +188,14 @@ public class IRDSDriftHelper : MonoBehaviour
 	/// </summary>
 	private void SetCarUpgrades()
 	{
-		carInput.topSpeedLimit *= GameManager.AA.Cars[GameManager.AA.SelectedCarId].CarProps["TopSpeed"];
-		carInput.Drivetrain.SetMaxTorque(carInput.Drivetrain.GetMaxTorque() * GameManager.AA.Cars[GameManager.AA.SelectedCarId].CarProps["Acceleration"]);
+		carInput.topSpeedLimit *= GameManager.Instance.Cars[GameManager.Instance.SelectedCarId].CarProps["TopSpeed"];
+		carInput.Drivetrain.SetMaxTorque(carInput.Drivetrain.GetMaxTorque() * GameManager.Instance.Cars[GameManager.Instance.SelectedCarId].CarProps["Acceleration"]);
 
 		for (int i = 0; i < carInput.GetIRDSWheels().Length; i++) {
-			carInput.GetIRDSWheels()[i].SetSpringForceRatio(carInput.GetIRDSWheels()[i].GetSpringForceRatio() * GameManager.AA.Cars[GameManager.AA.SelectedCarId].CarProps["Stability"]);
+			carInput.GetIRDSWheels()[i].SetSpringForceRatio(carInput.GetIRDSWheels()[i].GetSpringForceRatio() * GameManager.Instance.Cars[GameManager.Instance.SelectedCarId].CarProps["Stability"]);
 		}
 
-		nitroTime *= GameManager.AA.Cars[GameManager.AA.SelectedCarId].CarProps["Nitro"];
+		nitroTime *= GameManager.Instance.Cars[GameManager.Instance.SelectedCarId].CarProps["Nitro"];
 	}
 
 	void FixedUpdate()
@@ -251,11 +251,11 @@ public class IRDSDriftHelper : MonoBehaviour
 
 			CancelInvoke();
 		} else {
-			if (GameManager.AA.ControlType == ControlTypes.Accelerometer) {
+			if (GameManager.Instance.ControlType == ControlTypes.Accelerometer) {
 				steerValue = Input.acceleration.x;
-			} else if ((int)GameManager.AA.ControlType == 0) {
+			} else if ((int)GameManager.Instance.ControlType == 0) {
 				steerValue = steer;
-			} else if (GameManager.AA.ControlType == ControlTypes.Wheel) {
+			} else if (GameManager.Instance.ControlType == ControlTypes.Wheel) {
 				steerValue = SteeringWheel2.steerValue;
 			}
 		}
@@ -464,7 +464,7 @@ public class IRDSDriftHelper : MonoBehaviour
 	{
 		SetSteerTime();
 
-		if (GameManager.AA.ControlType == ControlTypes.Wheel) {
+		if (GameManager.Instance.ControlType == ControlTypes.Wheel) {
 			carInput.setSteerInput(_steerTime * steerValue);
 		} else {
 			Vector3 carDir = myTransform.forward;
@@ -510,23 +510,23 @@ public class IRDSDriftHelper : MonoBehaviour
 	{
 		// A sensitivity of 0.5 keeps steerTime at 1.5. At 1 it falls to 0.75, steering faster, and
 		// at 0 it rises to 2.25.
-		if ((int)GameManager.AA.ControlType == 0) { //ButtonsSenz 0.5(default) - 1(max sense) 
-			if (GameManager.AA.ButtonsSens >= 0.5f) {
-				_steerTime = steerTime - (GameManager.AA.ButtonsSens - 0.5f) * steerTime;
+		if ((int)GameManager.Instance.ControlType == 0) { //ButtonsSenz 0.5(default) - 1(max sense) 
+			if (GameManager.Instance.ButtonsSens >= 0.5f) {
+				_steerTime = steerTime - (GameManager.Instance.ButtonsSens - 0.5f) * steerTime;
 			} else {
-				_steerTime = steerTime + Mathf.Abs(GameManager.AA.ButtonsSens - 0.5f) * steerTime;
+				_steerTime = steerTime + Mathf.Abs(GameManager.Instance.ButtonsSens - 0.5f) * steerTime;
 			}
-		} else if (GameManager.AA.ControlType == ControlTypes.Accelerometer) { //AccelSens 0.5(default) - 1(max sens)
-			if (GameManager.AA.AccelSens >= 0.5f) {
-				_steerTime = steerTime - (GameManager.AA.AccelSens - 0.5f) * steerTime;
+		} else if (GameManager.Instance.ControlType == ControlTypes.Accelerometer) { //AccelSens 0.5(default) - 1(max sens)
+			if (GameManager.Instance.AccelSens >= 0.5f) {
+				_steerTime = steerTime - (GameManager.Instance.AccelSens - 0.5f) * steerTime;
 			} else {
-				_steerTime = steerTime + Mathf.Abs(GameManager.AA.AccelSens - 0.5f) * steerTime;
+				_steerTime = steerTime + Mathf.Abs(GameManager.Instance.AccelSens - 0.5f) * steerTime;
 			}
-		} else if (GameManager.AA.ControlType == ControlTypes.Wheel) { //WheelSens 0 - 1 
-			if (GameManager.AA.WheelSens >= 0.5f) {
-				_steerTime = 0.75f + (GameManager.AA.WheelSens - 0.5f) * 0.5f;
+		} else if (GameManager.Instance.ControlType == ControlTypes.Wheel) { //WheelSens 0 - 1 
+			if (GameManager.Instance.WheelSens >= 0.5f) {
+				_steerTime = 0.75f + (GameManager.Instance.WheelSens - 0.5f) * 0.5f;
 			} else {
-				_steerTime = 0.75f - Mathf.Abs((GameManager.AA.WheelSens - 0.5f)) * 0.5f;
+				_steerTime = 0.75f - Mathf.Abs((GameManager.Instance.WheelSens - 0.5f)) * 0.5f;
 			}
 		}
 	}

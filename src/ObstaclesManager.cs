@@ -19,7 +19,7 @@ public class ObstaclesManager : MonoBehaviour {
 
 
 	void AddObstacles() {
-		if(GameManager.AA.RaceMode == RaceModes.Obstacles) {
+		if(GameManager.Instance.RaceMode == RaceModes.Obstacles) {
 			trackCenter = GameObject.Find("Waypoints");
 			if(trackCenter) {
 				wayPoints = trackCenter.GetComponentsInChildren<Transform>();
@@ -44,7 +44,7 @@ public class ObstaclesManager : MonoBehaviour {
 				Debug.LogError("Waypoints tag not setted");
 			}
 		}
-		else if(GameManager.AA.RaceMode == RaceModes.Coins) {
+		else if(GameManager.Instance.RaceMode == RaceModes.Coins) {
 			trackCenter = GameObject.Find("Waypoints_coins");
 			// The flag flips once per block, so coins go on every other block and the random start
 			// picks which half.
