@@ -253,7 +253,7 @@ public class IRDSDriftHelper : MonoBehaviour
 		} else {
 			if (GameManager.Instance.ControlType == ControlTypes.Accelerometer) {
 				steerValue = Input.acceleration.x;
-			} else if ((int)GameManager.Instance.ControlType == 0) {
+			} else if (GameManager.Instance.ControlType == ControlTypes.Buttons) {
 				steerValue = steer;
 			} else if (GameManager.Instance.ControlType == ControlTypes.Wheel) {
 				steerValue = SteeringWheel2.steerValue;
@@ -510,7 +510,7 @@ public class IRDSDriftHelper : MonoBehaviour
 	{
 		// A sensitivity of 0.5 keeps steerTime at 1.5. At 1 it falls to 0.75, steering faster, and
 		// at 0 it rises to 2.25.
-		if ((int)GameManager.Instance.ControlType == 0) { //ButtonsSenz 0.5(default) - 1(max sense) 
+		if (GameManager.Instance.ControlType == ControlTypes.Buttons) { //ButtonsSenz 0.5(default) - 1(max sense) 
 			if (GameManager.Instance.ButtonsSens >= 0.5f) {
 				_steerTime = steerTime - (GameManager.Instance.ButtonsSens - 0.5f) * steerTime;
 			} else {
