@@ -115,8 +115,7 @@ namespace IRDS.Game
 
         public bool RemoveOpponent(IRDS.AI.IRDSCarControllerAI Opp)
         {
-            bool flag = OpponentsVar.Remove(Opp);
-            return flag;
+            return OpponentsVar.Remove(Opp);
         }
 
         public int GetCarPosition(IRDS.AI.IRDSCarControllerAI carToFind)
@@ -134,13 +133,13 @@ namespace IRDS.Game
         {
             // Rebuilds the manager's list from every car controller in the scene and reinitialises
             // each car before the statistics themselves are reset.
-            var args = GameObject.FindObjectsOfType(typeof(IRDS.AI.IRDSCarControllerAI)) as IRDS.AI.IRDSCarControllerAI[];
+            var cars = GameObject.FindObjectsOfType(typeof(IRDS.AI.IRDSCarControllerAI)) as IRDS.AI.IRDSCarControllerAI[];
 
             _instance.manager.OpponentsVar.Clear();
-            for (int i = 0; i < args.Length; i++)
+            for (int i = 0; i < cars.Length; i++)
             {
-                _instance.manager.OpponentsVar.Add(args[i]);
-                args[i].Initialize();
+                _instance.manager.OpponentsVar.Add(cars[i]);
+                cars[i].Initialize();
             }
 
             Initialize();
@@ -453,13 +452,12 @@ namespace IRDS.Game
 
         private void timeFormat(float ellapsedTime, out string timeCounter)
         {
-            float current = ellapsedTime;
             // Splits seconds into parts. For example, 3725.37 gives hour 1, min 2, sec 5, fraction
             // 37 (hundredths, truncated).
-            hour = Mathf.FloorToInt(current / 3600f);
-            min = Mathf.FloorToInt((current - hour * 3600) / 60f);
-            sec = Mathf.FloorToInt(current - (hour * 3600) - min * 60);
-            fraction = Mathf.FloorToInt((current - (hour * 3600) - min * 60 - sec) * 100);
+            hour = Mathf.FloorToInt(ellapsedTime / 3600f);
+            min = Mathf.FloorToInt((ellapsedTime - hour * 3600) / 60f);
+            sec = Mathf.FloorToInt(ellapsedTime - (hour * 3600) - min * 60);
+            fraction = Mathf.FloorToInt((ellapsedTime - (hour * 3600) - min * 60 - sec) * 100);
             // Without hours, the result is minutes, seconds and hundredths, e.g. 95.5 s becomes
             // "01:35:50".
             if (hour == 0)
@@ -475,9 +473,9 @@ namespace IRDS.Game
             return Time.time;
         }
 
-        private float getEllapsedTime(float startTime1)
+        private float getEllapsedTime(float startTime)
         {
-            return Time.time - startTime1;
+            return Time.time - startTime;
         }
 
 
