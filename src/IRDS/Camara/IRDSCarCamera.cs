@@ -14,7 +14,7 @@ namespace IRDS.Camara
 	{
         private List<Transform> roadpointsList;
 		public Transform target;
-		private Transform target1;
+		private Transform startTarget;
 		public Transform roadPoints;
 		public bool roadCamera;
 		private int targetIndex;
@@ -251,7 +251,7 @@ namespace IRDS.Camara
 				loadedSettings = FindObjectOfType (typeof(IRDSLevelLoadVariables)) as IRDSLevelLoadVariables;
 			}
 
-		    target1 = target;
+		    startTarget = target;
 
 			if (loadedSettings) {
 				initialViewSpeed = loadedSettings.initialViewSpeed;
@@ -275,20 +275,20 @@ namespace IRDS.Camara
 			
 			int i = 0;
 
-			if(!target1){
+			if(!startTarget){
 			foreach (IRDSCarControllInput iTarget in potentialTarget)
             {
 				IRDSCarControllerAI AIController = iTarget.GetComponent<IRDSCarControllerAI>();
 			// Picks the last car whose controller has a pilot or whose AI is the player.
 			if (iTarget.GetComponent<IRDSCarControllInput>().carPilot || (AIController != null && AIController.IsPlayer)) {
-				target1 = iTarget.transform;
+				startTarget = iTarget.transform;
 				targetIndex = i;
             }
 
 				i++;
             }
-			    if (!target1 && potentialTarget.Count>0) {
-				    target1 = potentialTarget[0].transform;
+			    if (!startTarget && potentialTarget.Count>0) {
+				    startTarget = potentialTarget[0].transform;
 			    }
 		    }
 
@@ -389,12 +389,12 @@ namespace IRDS.Camara
 			if (!justOnce && !freeCamera){
 					if (potentialTarget.Count > 0) {
 
-						if (!target1) {
-							target1 = potentialTarget [0].transform;
+						if (!startTarget) {
+							startTarget = potentialTarget [0].transform;
 						}
 
 
-						target = target1;
+						target = startTarget;
 						targetRigidbody = target.root.GetComponent<Rigidbody> ();
 
 					IRDSStatistics.CurrentCar = target.GetComponent<IRDSCarControllerAI> ();
@@ -605,13 +605,11 @@ namespace IRDS.Camara
 						}
 						}
 						Vector3 relativePosition = target.InverseTransformPoint(transform.position);
-						Vector3 distance1 = distanceSides;
-						Vector3 relativePositionDist = relativePosition;
 
 						// The side offset is interpolated in the target's local space toward
 						// distanceSides. Height is then replaced by its own damped value so
 						// vertical motion uses sidesDamping.
-						relativePositionDist = Vector3.Lerp(relativePositionDist, distance1, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
+						Vector3 relativePositionDist = Vector3.Lerp(relativePosition, distanceSides, sidesDamping * Time.deltaTime * currentDampingSpeedMultiplier);
 						transform.position = target.TransformPoint(relativePositionDist);
 
 						var positionSideView = transform.position;
