@@ -877,7 +877,6 @@ namespace IRDS.Game
         /// </summary>
         List<int> GetRandomCarsNumbers()
         {
-            List<int> generatedNumbers = new List<int>();
             List<int> usedNumbers = new List<int>();
             int usedRandomizedNumbers = 0;
             if (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.assignCarsToAIDrivers)
@@ -911,8 +910,7 @@ namespace IRDS.Game
             {
                 Max += (maxCars - usedRandomizedNumbers) - (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMax - IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin);
             }
-            generatedNumbers = GetRandomUniqueNumbers(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin, Max, maxCars, usedNumbers);
-            return generatedNumbers;
+            return GetRandomUniqueNumbers(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carNumberMin, Max, maxCars, usedNumbers);
 
         }
         /// <summary>
@@ -963,7 +961,7 @@ namespace IRDS.Game
         /// the first player and 1..otherPlayers.Length are the other players. AI slots follow.
         /// Values are zero-based slot indices, and gridPositions is read at value + 1.
         /// </summary>
-        void GetOtherPlayersPositions(ref List<int> randomPos1, int numberOfPlayers, int maxCars, bool flag)
+        void GetOtherPlayersPositions(ref List<int> randomPositions, int numberOfPlayers, int maxCars, bool randomGrid)
         {
             // AI cars are capped to the room left after the players. Example: maxCars 8 with 2
             // players allows at most 6 AI cars.
@@ -980,7 +978,7 @@ namespace IRDS.Game
                 totalGridPos -= IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.numberOfCops;
             }
 
-            if (flag)
+            if (randomGrid)
             {
                 int randomChecks = 0;
                 bool[] desiredRandomFlag = new bool[totalGridPos];
@@ -1031,7 +1029,7 @@ namespace IRDS.Game
 
                 foreach (int i in tmpList)
                 {
-                    randomPos1.Add(i);
+                    randomPositions.Add(i);
                 }
             }
             else
@@ -1045,12 +1043,12 @@ namespace IRDS.Game
                     IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.firstPlayerSettings.gridPosNumber = 0;
                 }
                 desiredRandomFlag[IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.firstPlayerSettings.gridPosNumber] = true;
-                randomPos1.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.firstPlayerSettings.gridPosNumber);
+                randomPositions.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.firstPlayerSettings.gridPosNumber);
                 while (i < (numberOfPlayers - 1))
                 {
                     if (i < IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.otherPlayers.Length)
                     {
-                        randomPos1.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.otherPlayers[i].gridPosNumber);
+                        randomPositions.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.otherPlayers[i].gridPosNumber);
                         desiredRandomFlag[IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.otherPlayers[i].gridPosNumber] = true;
                         i = i + 1;
                     }
@@ -1058,7 +1056,7 @@ namespace IRDS.Game
                     {
                         if (iterations < IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers.Count)
                         {
-                            randomPos1.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber);
+                            randomPositions.Add(IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber);
                             if (IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber < totalGridPos)
                                 desiredRandomFlag[IRDSMonobehaviorSingleton<IRDSLevelLoadVariables>.Instance.carsDrivers[iterations].gridPosNumber] = true;
                         }
@@ -1077,7 +1075,7 @@ namespace IRDS.Game
                             {
                                 desiredRandomFlag[randomPosDrivers] = true;
                             }
-                            randomPos1.Add(randomPosDrivers);
+                            randomPositions.Add(randomPosDrivers);
                             i++;
                         }
                     }
@@ -2014,20 +2012,20 @@ namespace IRDS.Game
         /// </summary>
         List<int> GetRandomUniqueNumbers(int min,int max,int count)
         {
-            HashSet<int> ideas = new HashSet<int>();
+            HashSet<int> numbers = new HashSet<int>();
             for(int i=max-count+1;i<max+1;i++)
             {
                 int rand = Random.Range(min, i);
-                if (!ideas.Contains(rand))
+                if (!numbers.Contains(rand))
                 {
-                    ideas.Add(rand);
+                    numbers.Add(rand);
                 }
                 else
                 {
-                    ideas.Add(i);
+                    numbers.Add(i);
                 }
             }
-            return new List<int>(ideas);
+            return new List<int>(numbers);
         }
 
         /// <summary>
@@ -2036,24 +2034,24 @@ namespace IRDS.Game
         /// </summary>
         List<int> GetRandomUniqueNumbers(int min, int max, int count,List<int> usedNumbers)
         {
-            HashSet<int> ideas = new HashSet<int>(usedNumbers);
+            HashSet<int> numbers = new HashSet<int>(usedNumbers);
             for (int i = max - count + 1; i < max + 1; i++)
             {
                 int rand = Random.Range(min, i);
-                if (!ideas.Contains(rand))
+                if (!numbers.Contains(rand))
                 {
-                    ideas.Add(rand);
+                    numbers.Add(rand);
                 }
                 else
                 {
-                    ideas.Add(i);
+                    numbers.Add(i);
                 }
             }
             foreach (int number in usedNumbers)
             {
-                ideas.Remove(number);
+                numbers.Remove(number);
             }
-            return new List<int>(ideas);
+            return new List<int>(numbers);
         }
         #endregion
     }
