@@ -7,7 +7,7 @@ public class ObstaclesManager : MonoBehaviour {
 	GameObject trackCenter;
 	CoinsBlockManager[] coinsBlocks;
 	Transform[] wayPoints;
-	List<GameObject> _temps = new List<GameObject>();
+	List<GameObject> _coins = new List<GameObject>();
 	bool isRaceEnded = false;
 	bool coinsFlag;
 	public int margin = 2;
@@ -77,7 +77,7 @@ public class ObstaclesManager : MonoBehaviour {
 							cObstacle.name = wayPoints[j].name;
 							// Only coins are tracked, so LapCompleted re-shows coins and never
 							// obstacles.
-							_temps.Add(cObstacle);
+							_coins.Add(cObstacle);
 							cObstacle = null;
 						}
 					}
@@ -99,8 +99,8 @@ public class ObstaclesManager : MonoBehaviour {
 		if(isRaceEnded) {
 			return;
 		}
-		foreach(GameObject oo in _temps) {
-			oo.SetActive(true);
+		foreach(GameObject coin in _coins) {
+			coin.SetActive(true);
 		}
 	}
 
