@@ -330,8 +330,8 @@ public class IRDSDriftHelper : MonoBehaviour
 
 			float timer = 0.5f;
 			RestartInvoking(timer);
-			GameObject prefab = PoolManager.Pools["Particles"].Spawn("CycloneLight", myTransform.position, Quaternion.identity);
-			PoolManager.Pools["Particles"].Despawn(prefab, 0.7f);
+			GameObject respawnEffect = PoolManager.Pools["Particles"].Spawn("CycloneLight", myTransform.position, Quaternion.identity);
+			PoolManager.Pools["Particles"].Despawn(respawnEffect, 0.7f);
 			AudioManager.Play2D("Respawn");
 
 			// Zeros velocity every frame for the 0.5 s so the car stays in place after the
