@@ -8,8 +8,8 @@ using BeautifulTransitions.Scripts.Transitions.Components.Screen;
 using Xunit;
 
 /// <summary>
-/// One test for each of the game's own jobs (J8, J9, J11-J14, J16-J18, J20, J21 of JOBS.md), run
-/// on the example scene or on the objects a job needs, joined the way the program joins them.
+/// One test for each of the game's own jobs, run on the example scene or on the objects a job
+/// needs, joined the way the program joins them.
 /// </summary>
 public class GameJobsTests
 {
@@ -45,7 +45,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J8_CameraControll_OrbitsEachPointInTurnThenGivesTheRaceCameraBack()
+	public void CameraControll_OrbitsEachPointInTurnThenGivesTheRaceCameraBack()
 	{
 		EngineHost.Reset();
 		IRDSCarCamera.SetInitialView(false);
@@ -75,7 +75,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J9_CameraPosition_FollowsItsRootsXZAtItsStartingHeight()
+	public void CameraPosition_FollowsItsRootsXZAtItsStartingHeight()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		Transform car = PlayerOf(scene).transform;
@@ -89,7 +89,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J11_AutoThrottleAndAutoStartEngine_RevBeforeTheStartShiftUpOnceFollowTheBrake()
+	public void AutoThrottleAndAutoStartEngine_RevBeforeTheStartShiftUpOnceFollowTheBrake()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		IRDSCarControllerAI player = PlayerOf(scene);
@@ -119,7 +119,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J12_DriftHelper_UpgradesNitroDriftDragAndTheFAndEKeys()
+	public void DriftHelper_UpgradesNitroDriftDragAndTheFAndEKeys()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		scene.gameManager.Cars[0].CarProps["TopSpeed"] = 1.5f;
@@ -168,7 +168,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J13_DriftAssistant_DampsYawWithoutSteerAndAddsSteerTorqueUpToTheCap()
+	public void DriftAssistant_DampsYawWithoutSteerAndAddsSteerTorqueUpToTheCap()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		IRDSCarControllerAI player = PlayerOf(scene);
@@ -185,16 +185,16 @@ public class GameJobsTests
 			EngineHost.Step(Run.Frame);
 			return body.angularVelocity.y * (1f + body.angularDrag * Time.fixedDeltaTime) + yaw * IRDSCarControllInput.yawGrip * Time.fixedDeltaTime;
 		};
-		Assert.Equal(2f - 2f * 0.02f, yawAfter(2f, 0f), 4);
+		Assert.Equal(2f - 2f * Time.fixedDeltaTime, yawAfter(2f, 0f), 4);
 		Assert.Equal(0.2f, yawAfter(0.2f, 0f), 4);
-		Assert.Equal(0.5f * 0.02f, yawAfter(0f, 0.5f), 4);
+		Assert.Equal(0.5f * Time.fixedDeltaTime, yawAfter(0f, 0.5f), 4);
 		Assert.Equal(3.5f, yawAfter(3.5f, 0.5f), 4);
-		Assert.Equal(-0.5f * 0.02f, yawAfter(0f, -0.5f), 4);
+		Assert.Equal(-0.5f * Time.fixedDeltaTime, yawAfter(0f, -0.5f), 4);
 		Assert.Equal(-3.5f, yawAfter(-3.5f, -0.5f), 4);
 	}
 
 	[Fact]
-	public void J14_Wing_LiftAtTheWingDragAgainstTheVelocityDragFromLiftAndAngle()
+	public void Wing_LiftAtTheWingDragAgainstTheVelocityDragFromLiftAndAngle()
 	{
 		EngineHost.Reset();
 		GameObject car = new GameObject("Car");
@@ -215,14 +215,14 @@ public class GameJobsTests
 		float drag = 4f / Mathf.PI;
 		Assert.Equal(drag, wing.dragCoefficient, 4);
 		float dynamicPressure = 0.5f * 1.23f * 100f;
-		Assert.Equal(10f - dynamicPressure * drag / 100f * 0.02f, body.velocity.z, 3);
-		Assert.Equal(dynamicPressure * 2f / 100f * 0.02f, body.velocity.y, 3);
+		Assert.Equal(10f - dynamicPressure * drag / 100f * Time.fixedDeltaTime, body.velocity.z, 3);
+		Assert.Equal(dynamicPressure * 2f / 100f * Time.fixedDeltaTime, body.velocity.y, 3);
 		// Lift at the wing 2 m behind the centre pitches the nose down.
-		Assert.Equal(2f * dynamicPressure * 2f / 100f * 0.02f, body.angularVelocity.x, 3);
+		Assert.Equal(2f * dynamicPressure * 2f / 100f * Time.fixedDeltaTime, body.angularVelocity.x, 3);
 	}
 
 	[Fact]
-	public void J16_ObstaclesManager_ObstaclesOnMostWaypointsHiddenAtRaceEnd()
+	public void ObstaclesManager_ObstaclesOnMostWaypointsHiddenAtRaceEnd()
 	{
 		Random.InitState(3);
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Obstacles);
@@ -244,7 +244,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J17_SV_KeepsOwnedCarsCurrentCarUpgradesAndMoneyInPlayerPrefs()
+	public void SV_KeepsOwnedCarsCurrentCarUpgradesAndMoneyInPlayerPrefs()
 	{
 		EngineHost.Reset();
 		GameObject car = new GameObject("Car3");
@@ -275,7 +275,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J18_ImageAlpha_FadesTheImageInFromItsStartingAlpha()
+	public void ImageAlpha_FadesTheImageInFromItsStartingAlpha()
 	{
 		EngineHost.Reset();
 		GameObject go = new GameObject("Banner");
@@ -301,7 +301,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J20_WheelSize_DrawsItsGizmoFromTheWheelRadius()
+	public void WheelSize_DrawsItsGizmoFromTheWheelRadius()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		List<string> errors = Errors();
@@ -313,7 +313,7 @@ public class GameJobsTests
 	}
 
 	[Fact]
-	public void J21_GUIManager_RaceStartAndRaceEndSwitchThePanels()
+	public void GUIManager_RaceStartAndRaceEndSwitchThePanels()
 	{
 		RaceScene scene = RaceScene.Build(1, 1, RaceModes.Race);
 		HudPanels panels = scene.guiManager.GetComponent<GUIManager>().panels;

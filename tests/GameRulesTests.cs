@@ -111,12 +111,12 @@ public class GameRulesTests
 		try
 		{
 			IRDSDriftHelper.steer = 1;
-			Assert.Equal(0.02f / 0.75f, steerAfterOneFrame(ControlTypes.Buttons, 1f), 5);
-			Assert.Equal(0.02f / 2.25f, steerAfterOneFrame(ControlTypes.Buttons, 0f), 5);
+			Assert.Equal(Run.Frame / 0.75f, steerAfterOneFrame(ControlTypes.Buttons, 1f), 5);
+			Assert.Equal(Run.Frame / 2.25f, steerAfterOneFrame(ControlTypes.Buttons, 0f), 5);
 			IRDSDriftHelper.steer = 0;
 			Input.acceleration = new Vector3(1f, 0f, 0f);
-			Assert.Equal(0.02f / 1.125f, steerAfterOneFrame(ControlTypes.Accelerometer, 0.75f), 5);
-			Assert.Equal(0.02f / 1.95f, steerAfterOneFrame(ControlTypes.Accelerometer, 0.2f), 5);
+			Assert.Equal(Run.Frame / 1.125f, steerAfterOneFrame(ControlTypes.Accelerometer, 0.75f), 5);
+			Assert.Equal(Run.Frame / 1.95f, steerAfterOneFrame(ControlTypes.Accelerometer, 0.2f), 5);
 			// The wheel sets the steer directly, scaled by 0.75 +- (sensitivity - 0.5) / 2.
 			SteeringWheel2.steerValue = 0.8f;
 			Assert.Equal(0.8f * 1f, steerAfterOneFrame(ControlTypes.Wheel, 1f), 5);

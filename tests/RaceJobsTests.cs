@@ -7,7 +7,7 @@ using IRDS.Camara;
 using Xunit;
 
 /// <summary>
-/// One test for each race job of JOBS.md (J1-J7, J10, J15, J19), run in the example scene.
+/// One test for each race job, run in the example scene.
 /// </summary>
 public class RaceJobsTests
 {
@@ -36,7 +36,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J1_PlaceCars_PutsPlayerAndAICarsOnDistinctGridSlotsAndRegistersThem()
+	public void PlaceCars_PutsPlayerAndAICarsOnDistinctGridSlotsAndRegistersThem()
 	{
 		RaceScene scene = Scene(2, 3);
 		IRDSCarControllerAI[] cars = Cars(scene);
@@ -64,7 +64,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J2_AddedAndRegisteredCarsAreKnownEverywhereAndRemoveCarFreesTheirSlots()
+	public void AddedAndRegisteredCarsAreKnownEverywhereAndRemoveCarFreesTheirSlots()
 	{
 		RaceScene scene = Scene(2, 3);
 		Run.Seconds(0.1f);
@@ -116,7 +116,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J3_RestartRace_KeysRebuildOrRegridTheCarsAndSpaceListsTheDrivers()
+	public void RestartRace_KeysRebuildOrRegridTheCarsAndSpaceListsTheDrivers()
 	{
 		RaceScene scene = Scene(2, 3);
 		Run.Until(IRDSStatistics.GetCanRace, 15);
@@ -155,7 +155,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J4_Countdown_TicksThenStartsEveryCarAtTheSameTime()
+	public void Countdown_TicksThenStartsEveryCarAtTheSameTime()
 	{
 		RaceScene scene = Scene(2, 3);
 		IRDSCarControllerAI[] cars = Cars(scene);
@@ -183,7 +183,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J5_Standings_RankTheCarsAndRelayTheCurrentCarsLapsPositionAndWrongWay()
+	public void Standings_RankTheCarsAndRelayTheCurrentCarsLapsPositionAndWrongWay()
 	{
 		RaceScene scene = Scene(2, 3);
 		List<int> laps = new List<int>(), currentPositions = new List<int>();
@@ -220,7 +220,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J6_RaceEnd_StopsEveryCarAndHandsThePlayerCarBack()
+	public void RaceEnd_StopsEveryCarAndHandsThePlayerCarBack()
 	{
 		RaceScene scene = Scene(1, 3);
 		List<string> logs = Logs();
@@ -255,7 +255,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J7_CarCamera_FliesTheTrackUntilAKeyThenChasesAndSwitchesViewsAndTargets()
+	public void CarCamera_FliesTheTrackUntilAKeyThenChasesAndSwitchesViewsAndTargets()
 	{
 		RaceScene scene = Scene(2, 3);
 		((StartRaceAutomatically)Object.FindObjectOfType(typeof(StartRaceAutomatically))).enabled = false;
@@ -304,7 +304,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J10_StartRaceAutomatically_EndsTheInitialViewAndTheRaceStarts()
+	public void StartRaceAutomatically_EndsTheInitialViewAndTheRaceStarts()
 	{
 		RaceScene scene = Scene(2, 3);
 		StartRaceAutomatically starter = (StartRaceAutomatically)Object.FindObjectOfType(typeof(StartRaceAutomatically));
@@ -319,7 +319,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J15_KeyPressFlipCurrentCar_FlipsOnRAndRetriesARefusedFlip()
+	public void KeyPressFlipCurrentCar_FlipsOnRAndRetriesARefusedFlip()
 	{
 		RaceScene scene = Scene(2, 3);
 		// In the example R also restarts the race; here it only flips, the cars held on the grid.
@@ -343,7 +343,7 @@ public class RaceJobsTests
 	}
 
 	[Fact]
-	public void J19_Singletons_FirstSettingsWinManagerResetsModeFieldsAndInitializeClearsCars()
+	public void Singletons_FirstSettingsWinManagerResetsModeFieldsAndInitializeClearsCars()
 	{
 		RaceScene scene = Scene(2, 3);
 		new GameObject("MoreSettings").AddComponent<IRDSLevelLoadVariables>();

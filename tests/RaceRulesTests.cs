@@ -218,7 +218,7 @@ public class RaceRulesTests
 	[Fact]
 	public void GridSlots_AnAddedCarDoesNotLandOnAnotherCarAndNoneIsAddedToAFullGrid()
 	{
-		// Issue 5 item 3: one player and 3 AI cars on 6 slots.
+		// One player and 3 AI cars on 6 slots.
 		RaceScene scene = RaceJobsTests.Scene(2, 3, 6);
 		IRDSCarControllerAI[] placed = Cars(scene);
 		Assert.All(placed, c => Assert.True(scene.placeCars.usedGridPosition[c.myGridPosition]));
@@ -268,7 +268,7 @@ public class RaceRulesTests
 	[Fact]
 	public void CarNumbers_AtOrAboveTheMinimumAndDistinctWhenTheRangeIsTooNarrow()
 	{
-		// Issue 5 item 4: numbers 1 to 3 for five cars.
+		// Numbers 1 to 3 for five cars.
 		RaceScene scene = RaceJobsTests.Scene(2, 4);
 		scene.settings.carNumberMin = 1;
 		scene.settings.carNumberMax = 3;
