@@ -210,7 +210,7 @@ public class IRDSDriftHelper : MonoBehaviour
 			driftAngle = Mathf.Atan2(localVelocity.x, localVelocity.z) * Mathf.Rad2Deg;
 
 			// Steering instability
-			if ((carInput.GetCarSpeed() / 1) > 1 && carInput.Drivetrain.GetGear() > 0 && lastAngle < Mathf.Abs(driftAngle)) {
+			if (carInput.GetCarSpeed() > 1 && carInput.Drivetrain.GetGear() > 0 && lastAngle < Mathf.Abs(driftAngle)) {
 				//Setting the drift instability according to the drift angle.
 				myTransform.GetComponent<Rigidbody>().angularDrag = Mathf.Lerp(minAngularDrag, maxAngularDrag, Mathf.Abs(driftAngle) / maxDriftAngle);
 			} else {
@@ -223,7 +223,7 @@ public class IRDSDriftHelper : MonoBehaviour
 	void Update()
 	{
 		//sound
-		if ((carInput.GetCarSpeed() / 1) > 1 && carInput.GetCarPilot() && !isCarEngineSoundSet) {
+		if (carInput.GetCarSpeed() > 1 && carInput.GetCarPilot() && !isCarEngineSoundSet) {
 			soundController.engineVolumeMultiplier = 1;
 			isCarEngineSoundSet = true;
 		}
