@@ -45,7 +45,7 @@ namespace IRDS.Camara
 		public bool freeCamera;
 		public bool forceFreeCamera;
 		public bool isColliding;
-		float count;
+		float collisionTime;
 		public Vector3 distanceSides = Vector3.zero;
 		public float initialViewSpeed = 50;
 		public float height = 1.0f;
@@ -669,8 +669,8 @@ namespace IRDS.Camara
 				// camera in. The timer resets when the line is clear.
 				if (Physics.Linecast (verticalTarget, this.transform.position, out hit) && hit.transform != null &&
 				    hit.transform.root != target.root) {
-					count += Time.deltaTime;
-					if (count > 0.01f) {
+					collisionTime += Time.deltaTime;
+					if (collisionTime > 0.01f) {
 						// The camera is placed 0.28 m short of the hit point along the chase
 						// direction, so it stays in front of the obstacle.
 						float distanceCorrection = Vector3.Distance (verticalTarget, hit.point) - 0.28f;
@@ -679,7 +679,7 @@ namespace IRDS.Camara
 				}
 			
 				else {
-					count = 0f;
+					collisionTime = 0f;
 				}
 				
 			}
